@@ -1,5 +1,4 @@
 using UnityEngine;
-using OutwardUE5Overhaul.Core;
 
 namespace OutwardUE5Overhaul.Presets
 {
