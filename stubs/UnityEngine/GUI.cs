@@ -81,12 +81,12 @@ namespace UnityEngine
 
         public static void Box(Rect position, string text, GUIStyle style)
         {
-            Record("Box", text, null);
+            Record("Box", text, null, style);
         }
 
         public static Rect Window(int id, Rect clientRect, WindowFunction func, string text, GUIStyle style)
         {
-            Record("Window", text, null);
+            Record("Window", text, null, style);
             func(id);
             return clientRect;
         }
@@ -95,9 +95,9 @@ namespace UnityEngine
         {
         }
 
-        internal static void Record(string kind, string caption, object value)
+        internal static void Record(string kind, string caption, object value, GUIStyle style)
         {
-            EngineHost.Drawn.Add(new DrawnControl { Kind = kind, Caption = caption, Value = value });
+            EngineHost.Drawn.Add(new DrawnControl { Kind = kind, Caption = caption, Value = value, Style = style });
         }
 
         /// <summary>
@@ -118,12 +118,12 @@ namespace UnityEngine
     {
         public static void Label(string text, GUIStyle style, params GUILayoutOption[] options)
         {
-            GUI.Record("Label", text, null);
+            GUI.Record("Label", text, null, style);
         }
 
         public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options)
         {
-            GUI.Record("Button", text, null);
+            GUI.Record("Button", text, null, style);
             return GUI.TakeClick(text);
         }
 
@@ -131,7 +131,7 @@ namespace UnityEngine
         {
             string caption = GUI.LastLabel();
             bool result = GUI.TakeClick(caption) ? !value : value;
-            GUI.Record("Toggle", caption, result);
+            GUI.Record("Toggle", caption, result, style);
             return result;
         }
 
@@ -147,7 +147,7 @@ namespace UnityEngine
                 value = queued;
             }
             float result = Mathf.Clamp(value, leftValue, rightValue);
-            GUI.Record("Slider", caption, result);
+            GUI.Record("Slider", caption, result, null);
             return result;
         }
 
