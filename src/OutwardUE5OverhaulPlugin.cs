@@ -185,8 +185,9 @@ namespace OutwardUE5Overhaul
                 false,
                 "Enable Per-Frame Shutter Camera Motion Blur.");
 
-            // Subscribe to setting changes
-            _cfgPreset.SettingChanged += (s, e) => LoadPreset(_cfgPreset.Value);
+            // Subscribe to setting changes. A preset that is already the current one is not
+            // reloaded, so saving it does not throw away the values tuned in the window.
+            _cfgPreset.SettingChanged += (s, e) => { if (_cfgPreset.Value != _currentPresetType) LoadPreset(_cfgPreset.Value); };
             // Each quick-tuning change writes into the live profile and re-applies it without the
             // heavy scan. Changes made before a profile exists are ignored.
             _cfgExposureOffset.SettingChanged += (s, e) => { if (_activeProfile != null) { _activeProfile.PostExposureOffset = _cfgExposureOffset.Value; ApplyAllGraphicsImmediate(false); } };
@@ -245,8 +246,8 @@ namespace OutwardUE5Overhaul
         {
             if (_activeProfile == null) return;
             // Each assignment can raise SettingChanged when the value differs. Its handler then
-            // writes back into _activeProfile and re-applies graphics, so a changed preset here
-            // reloads the profile before the later lines read from it.
+            // writes the same value back into _activeProfile and re-applies graphics. The preset
+            // set here is the current one, so its handler does not reload the profile.
             _cfgPreset.Value = _currentPresetType;
             _cfgExposureOffset.Value = _activeProfile.PostExposureOffset;
             _cfgLightRangeMult.Value = _activeProfile.PointLightRangeMultiplier;
