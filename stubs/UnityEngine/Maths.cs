@@ -16,11 +16,6 @@ namespace UnityEngine
         }
 
         public static Vector2 zero => new Vector2(0f, 0f);
-
-        public override string ToString()
-        {
-            return $"({x:0.00}, {y:0.00})";
-        }
     }
 
     public struct Vector3
@@ -64,11 +59,6 @@ namespace UnityEngine
         {
             return (a - b).magnitude;
         }
-
-        public override string ToString()
-        {
-            return $"({x:0.00}, {y:0.00}, {z:0.00})";
-        }
     }
 
     public struct Vector4
@@ -91,11 +81,6 @@ namespace UnityEngine
         public static Vector4 operator -(Vector4 a, Vector4 b)
         {
             return new Vector4(a.x - b.x, a.y - b.y, a.z - b.z, a.w - b.w);
-        }
-
-        public override string ToString()
-        {
-            return $"({x:0.000}, {y:0.000}, {z:0.000}, {w:0.000})";
         }
     }
 
