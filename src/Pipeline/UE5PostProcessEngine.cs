@@ -481,15 +481,14 @@ namespace OutwardUE5Overhaul.Pipeline
                 // Frame-rate-independent easing toward the target. Example: at 60 fps the step is
                 // 1/60 × 7.5 = 0.125, so each frame covers 12.5% of the gap. Unscaled time keeps
                 // focus moving while the game is paused or slowed.
-                float newVal = Mathf.Lerp(_currentFocusDistance, targetFocusDist, dt * 7.5f);
+                float newVal = Mathf.Lerp(dof.focusDistance.value, targetFocusDist, dt * 7.5f);
                 // Changes of 0.05 or less are skipped, so the focus value is not rewritten every
                 // frame once it has nearly settled. As a result, focus can stop up to about 0.05
                 // short of the target.
-                if (Mathf.Abs(newVal - _currentFocusDistance) > 0.05f)
+                if (Mathf.Abs(newVal - dof.focusDistance.value) > 0.05f)
                 {
-                    // A single focus distance is shared by all character cameras. With several
-                    // cameras, each one pulls this value toward its own target within the same
-                    // frame.
+                    // Each camera eases its own depth of field from its own focus. The shared
+                    // value keeps the last one, for the next apply to start from.
                     _currentFocusDistance = newVal;
                     dof.focusDistance.Override(_currentFocusDistance);
                 }

@@ -170,9 +170,10 @@ namespace OutwardUE5Overhaul.Pipeline
                 }
                 else
                 {
-                    // Rays are never turned on indoors, and they follow the game's ray-quality
-                    // option, at reduced settings.
-                    rays.enabled = graphicsAllowRays && !isInterior;
+                    // Rays are never turned on indoors, nor with the sky overhaul on and its
+                    // intensity at zero. Otherwise they follow the game's ray-quality option, at
+                    // reduced settings.
+                    rays.enabled = graphicsAllowRays && !isInterior && !profile.EnableVolumetricSkyOverhaul;
                     rays.Resolution = TOD_ImageEffect.ResolutionType.Normal;
                     rays.BlurIterations = 2;
                     rays.Intensity = 0.4f;
