@@ -65,18 +65,17 @@ namespace UnityEngine
         ARGB32
     }
 
+    /// <summary>
+    /// Nothing reads pixels back here, so none are kept.
+    /// </summary>
     public class Texture2D : Texture
     {
-        private Color[] _pixels;
-
         public Texture2D(int width, int height, TextureFormat format, bool mipChain)
         {
-            _pixels = new Color[width * height];
         }
 
         public void SetPixels(Color[] colors)
         {
-            _pixels = (Color[])colors.Clone();
         }
 
         public void Apply()
