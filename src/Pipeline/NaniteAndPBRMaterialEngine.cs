@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
@@ -95,8 +94,8 @@ namespace OutwardUE5Overhaul.Pipeline
             if (TerrainMeshQualityManager.Instance != null)
             {
                 TerrainMeshQualityManager mgr = TerrainMeshQualityManager.Instance;
-                mgr.Lod0Shadows = UnityEngine.Rendering.ShadowCastingMode.On;
-                mgr.Lod1Shadows = UnityEngine.Rendering.ShadowCastingMode.On;
+                mgr.Lod0Shadows = ShadowCastingMode.On;
+                mgr.Lod1Shadows = ShadowCastingMode.On;
 
                 if (this._fiTMQMLodDistances != null && this._fiTMQMBaseLodDistances != null)
                 {

@@ -15,15 +15,15 @@ namespace OutwardUE5Overhaul.Pipeline
         /// These defaults are placeholders only. They are replaced by the profile's real values the
         /// first time the color-grading or bloom settings are found.
         /// </summary>
-        private UnityEngine.Rendering.PostProcessing.GradingMode _vanillaGradingMode = UnityEngine.Rendering.PostProcessing.GradingMode.HighDefinitionRange;
-        private UnityEngine.Rendering.PostProcessing.Tonemapper _vanillaTonemapper = UnityEngine.Rendering.PostProcessing.Tonemapper.ACES;
+        private GradingMode _vanillaGradingMode = GradingMode.HighDefinitionRange;
+        private Tonemapper _vanillaTonemapper = Tonemapper.ACES;
         private float _vanillaContrast = 0f;
         private float _vanillaSaturation = 0f;
         private float _vanillaTemp = 0f;
         private float _vanillaTint = 0f;
-        private UnityEngine.Vector4 _vanillaLift = new UnityEngine.Vector4(1f, 1f, 1f, 0f);
-        private UnityEngine.Vector4 _vanillaGamma = new UnityEngine.Vector4(1f, 1f, 1f, 0f);
-        private UnityEngine.Vector4 _vanillaGain = new UnityEngine.Vector4(1f, 1f, 1f, 0f);
+        private Vector4 _vanillaLift = new Vector4(1f, 1f, 1f, 0f);
+        private Vector4 _vanillaGamma = new Vector4(1f, 1f, 1f, 0f);
+        private Vector4 _vanillaGain = new Vector4(1f, 1f, 1f, 0f);
         /// <summary>
         /// Once this is set, vanilla grading is never re-read. Values restored later always come
         /// from the first profile this engine touched.

@@ -1,5 +1,3 @@
-using UnityEngine;
-
 namespace OutwardUE5Overhaul.Presets
 {
     /// <summary>
