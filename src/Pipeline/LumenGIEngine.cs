@@ -72,7 +72,7 @@ namespace OutwardUE5Overhaul.Pipeline
         }
 
         /// <summary>
-        /// Step 1: Ambient Atmosphere & Pitch-Black Interiors GI Independence
+        /// Ambient Atmosphere & Pitch-Black Interiors GI Independence
         /// </summary>
         public void ApplyAtmosphereGI(UE5RenderProfile profile)
         {
@@ -159,7 +159,7 @@ namespace OutwardUE5Overhaul.Pipeline
         }
 
         /// <summary>
-        /// Step 3: Safe Dynamic Simplified Scene Lighting Overhaul (Vanilla GameLight Context Isolation & Tree Protection)
+        /// Safe Dynamic Simplified Scene Lighting Overhaul (Vanilla GameLight Context Isolation & Tree Protection)
         /// </summary>
         public void ApplySceneLightsOverhaul(UE5RenderProfile profile)
         {
@@ -167,7 +167,7 @@ namespace OutwardUE5Overhaul.Pipeline
 
             QualitySettings.pixelLightCount = profile.EnableLumenGI ? 32 : 4;
 
-            // 1. Core Pillar A: Process all LightQuality vanilla component instances
+            // 1. Process all LightQuality vanilla component instances
             LightQuality[] lqs = UnityEngine.Object.FindObjectsOfType<LightQuality>();
 
             if (lqs != null)
@@ -181,7 +181,7 @@ namespace OutwardUE5Overhaul.Pipeline
                 }
             }
 
-            // 2. Core Pillar B: Process all standalone scene lights efficiently (only range, skip intensity/shadow millions of iterations)
+            // 2. Process all standalone scene lights efficiently (only range, skip intensity/shadow millions of iterations)
             Light[] allLights = UnityEngine.Object.FindObjectsOfType<Light>();
 
             if (allLights != null)

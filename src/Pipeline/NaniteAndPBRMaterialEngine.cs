@@ -57,7 +57,7 @@ namespace OutwardUE5Overhaul.Pipeline
         }
 
         /// <summary>
-        /// Step 2: Core Nanite Pipeline Virtualization & Advanced Foliage Render Settings
+        /// Core Nanite Pipeline Virtualization & Advanced Foliage Render Settings
         /// </summary>
         public void ApplyNaniteWorldAndFoliage(UE5RenderProfile profile)
         {
@@ -123,7 +123,7 @@ namespace OutwardUE5Overhaul.Pipeline
         }
 
         /// <summary>
-        /// Step 4: Absolute Physically Based Materials (PBR) 4x Reflectivity, Translucency & Material Overrides
+        /// Absolute Physically Based Materials (PBR) 4x Reflectivity, Translucency & Material Overrides
         /// </summary>
         public void ApplyPBRMaterialsAndTextures(UE5RenderProfile profile)
         {
@@ -143,7 +143,7 @@ namespace OutwardUE5Overhaul.Pipeline
                 }
             }
 
-            // 2. Core Pillar B: Upgrade PBR Materials safely checking target layers
+            // 2. Upgrade PBR Materials safely checking target layers
             Renderer[] allRenderers = UnityEngine.Object.FindObjectsOfType<Renderer>();
 
             if (allRenderers == null) return;
