@@ -480,8 +480,7 @@ namespace OutwardUE5Overhaul
 
                 // 2. EnvironmentConditions hooks
                 Type envCondType = typeof(EnvironmentConditions);
-                MethodInfo updateAtmosphereMethod = envCondType.GetMethod("UpdateAtmosphere", everythingFlags);
-                PatchMethod(updateAtmosphereMethod, null, typeof(OutwardUE5OverhaulPlugin).GetMethod("Postfix_EnvironmentConditions_UpdateAtmosphere", everythingFlags));
+                PatchMethod(envCondType.GetMethod("UpdateAtmosphere", everythingFlags), null, typeof(OutwardUE5OverhaulPlugin).GetMethod("Postfix_EnvironmentConditions_UpdateAtmosphere", everythingFlags));
 
                 // 3. LightQuality hooks
                 Type lightQualityType = typeof(LightQuality);

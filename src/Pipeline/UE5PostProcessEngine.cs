@@ -218,10 +218,6 @@ namespace OutwardUE5Overhaul.Pipeline
             {
                 // Calculate profile color grading presets
                 float effectivePostExposure = isInterior ? profile.IndoorExposureBoost : 0.0f;
-                float customContrast = profile.Contrast;
-                Vector4 customLift = profile.Lift;
-                Vector4 customGamma = profile.Gamma;
-                Vector4 customGain = profile.Gain;
 
                 targetMode = GradingMode.HighDefinitionRange;
                 targetTonemapper = Tonemapper.ACES;
@@ -230,13 +226,13 @@ namespace OutwardUE5Overhaul.Pipeline
                 computedPostExposure = playerBrightness + profile.PostExposureOffset + effectivePostExposure;
                 // Profile values are deltas on the vanilla grading, not absolutes. Lift, gamma and
                 // gain below are absolutes instead.
-                computedContrast = Mathf.Clamp(_vanillaContrast + customContrast, -40.0f, 60.0f);
+                computedContrast = Mathf.Clamp(_vanillaContrast + profile.Contrast, -40.0f, 60.0f);
                 computedSaturation = Mathf.Clamp(_vanillaSaturation + profile.Saturation, -40.0f, 60.0f);
                 computedTemperature = Mathf.Clamp(_vanillaTemp + profile.Temperature, -40.0f, 40.0f);
                 computedTint = Mathf.Clamp(_vanillaTint + profile.Tint, -40.0f, 40.0f);
-                computedLift = customLift;
-                computedGamma = customGamma;
-                computedGain = customGain;
+                computedLift = profile.Lift;
+                computedGamma = profile.Gamma;
+                computedGain = profile.Gain;
             }
 
             // Each parameter is only overridden when it differs beyond a small tolerance. This
